@@ -7,14 +7,12 @@ using ObroVik.XL;
 using Excel = Microsoft.Office.Interop.Excel;
 using Office = Microsoft.Office.Core;
 using System.ComponentModel;
-using DevExpress.Utils;
 using DevExpress.LookAndFeel;
 using DevExpress.UserSkins;
 using DevExpress.XtraEditors;
 using System.IO;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Common.XL;
-using ObroVik.XL.ThreadInfo;
 
 namespace ObroVik.AddIns.xlSelectSpecialCells {
   /// <summary>
@@ -416,7 +414,7 @@ namespace ObroVik.AddIns.xlSelectSpecialCells {
       }
 
       ShowHelpAbout();
-      
+      ShowTrialForm();
 
     }
 

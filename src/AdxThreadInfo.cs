@@ -13,7 +13,6 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
   using ObroVik.XL;
   using System.Globalization;
   using ObroVik.AddIns.Common.XL;
-  using ExcelTemplates;
   using ObroVik.AddIns.Templates;
   using ObroVik.AddIns.Common.Windows;
   using Office = Microsoft.Office.Core;
@@ -93,7 +92,7 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
         // Method3 must run before the release, because the COM object is unusable once its
         // reference is dropped.
         appObject.Method3();
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(appObject);
+        Common.adxUtils.ReleaseComObject(appObject);
       }
     }
     /// <summary>

@@ -22,10 +22,9 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
   /// Shared strings and tables. The caption arrays are read by position, so their order must track
   /// the enums in dlgPopup.cs.
   /// </summary>
-  class Consts
+  public static partial class Consts
   {
     #region "Addin Specific Definitions"
-    public static readonly string msgAdxThreadError = "There are some problems with installing this addin. Please reinstall it.";
     public const string ProductProjectName = "PridaTix Select Special Cells for Microsoft Excel";
     public const string ProductRegistryKey = "SOFTWARE\\ObroVik\\Select Special Cells for Excel";
     public const string ReleaseGUID = "{8284CA0A-20A5-4F0A-A746-BB81EAC3AE08}";
@@ -33,11 +32,6 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
     public const string ProductHelpFileName = "PridaTix_Select_Special_Cells_for_Microsoft_Excel.html";
     public const string ProductAboutURL = "http://www.pridatix/excel-select-special-cells/index.php?r1=visitsite&r2=xl-select-special-cells&r3=about";
     public const string ProductPurchaseURL = "http://www.pridatix/purchase/index.php?r1=purchase&r2=xl-select-special-cells&r3=about";
-    /// <summary>
-    /// Computed once at type initialisation from AddInInfo.AddInPath, so it reflects the add-in
-    /// location at first use of Consts.
-    /// </summary>
-    public static readonly string ProductHelpFilePath = Path.Combine(AddInInfo.AddInPath, ProductHelpFileName);
 
 
     public const int SBYRegExpConst = 9;

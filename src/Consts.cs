@@ -65,11 +65,6 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
 
         //Registry
         public const string ProtKey = "ObroVik\\Select Special Cells for Excel";
-        /// <summary>
-        /// Maps a bool to a one-letter registry suffix: false to "T" and true to "R".
-        /// </summary>
-        public static readonly Dictionary<bool, string> RegSuffixes =
-            new Dictionary<bool, string>(){{false,"T"}, {true,"R"}};
         #endregion
 
         #region Purchase/Home Page

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using ObroVik.XL;
 using Microsoft.Win32;
 using DevExpress.XtraEditors;
-using DevExpress.Utils;
 using ObroVik.MSO;
 using System.Resources;
 using IxnenexSP;
