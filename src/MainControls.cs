@@ -390,7 +390,7 @@ namespace IxnenexSP
       pnlTypes.Visible = btnTypes.Checked;
       pnlValues.Visible = btnValues.Checked;
       pnlFormat.Visible = btnFormat.Checked;
-      foreach (CheckEdit check in specialTypeChecks ?? new CheckEdit[0])
+      foreach (CheckEdit check in specialTypeChecks)
         check.Enabled = Method == SelectSpecialCellsMethods.Constants || Method == SelectSpecialCellsMethods.Formulas;
       txtFrom.Enabled = cbValuesType.Enabled = ValuesMethod < ValuesMethods.Max;
       txtTo.Enabled = ValuesMethod == ValuesMethods.InRange || ValuesMethod == ValuesMethods.NotInRange;

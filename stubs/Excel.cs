@@ -65,14 +65,13 @@ namespace Microsoft.Office.Interop.Excel
 
   public class ProtectedViewWindow { }
 
-  public class Workbooks : IEnumerable
+  public class Workbooks
   {
     private readonly _Application app;
     internal readonly List<Workbook> list = new List<Workbook>();
     internal Workbooks(_Application app) { this.app = app; }
     public int Count => list.Count;
     public Workbook this[int index] => list[index - 1];
-    public IEnumerator GetEnumerator() => list.GetEnumerator();
 
     /// <summary>Opens a plain text workbook: "sheet Name", "chart Name", "object Name" and
     /// "A1 value | bold | italic | underline | color N | fill N | comment text | formula =... | cf" lines.</summary>
@@ -229,13 +228,12 @@ namespace Microsoft.Office.Interop.Excel
     }
   }
 
-  public class Shapes : IEnumerable
+  public class Shapes
   {
     private readonly Worksheet sheet;
     internal readonly List<string> names = new List<string>();
     internal Shapes(Worksheet sheet) { this.sheet = sheet; }
     public int Count => names.Count;
-    public IEnumerator GetEnumerator() => names.GetEnumerator();
     public void SelectAll() => sheet.Select(this, sheet.activeCell, "objects " + string.Join(", ", names) + " (" + Count + ")");
   }
 
