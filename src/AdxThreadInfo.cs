@@ -148,7 +148,7 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
 
       aboutForm frmAbout = new aboutForm(regInfo);
       DialogResult dr = frmAbout.ShowDialog();
-      frmAbout = null;
+      frmAbout.Dispose();
       return dr;
     }
 
@@ -166,8 +166,11 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
         this.appObject);
 
       aboutForm frmAbout = new aboutForm(regInfo);
+      frmAbout.StartPosition = FormStartPosition.Manual;
+      System.Drawing.Rectangle bounds = centerInControl.RectangleToScreen(centerInControl.ClientRectangle);
+      frmAbout.Location = new System.Drawing.Point(bounds.Left + (bounds.Width - frmAbout.Width) / 2, bounds.Top + (bounds.Height - frmAbout.Height) / 2);
       DialogResult dr = frmAbout.ShowDialog();
-      frmAbout = null;
+      frmAbout.Dispose();
       return dr;
     }
     internal DialogResult ShowTrialForm()
@@ -183,7 +186,7 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
 
       trialForm frmTrial = new trialForm(regInfo);
       DialogResult dr = frmTrial.ShowDialog();
-      frmTrial = null;
+      frmTrial.Dispose();
       return dr;
     }
     internal void Activate()

@@ -14,15 +14,11 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
             // Reads 1 as the default when the value is absent, so a missing value counts as a
             // first start.
             get { return Convert.ToBoolean(RegKey.GetValue("FirstStart", Convert.ToInt16(true))); }
-            // RegKey is null when the path passed to the constructor does not exist, so FirstStart
-            // then throws a null reference.
             set { RegKey.SetValue("FirstStart", Convert.ToInt16(value), RegistryValueKind.DWord); }
         }
         public adxRegistry(string ARegistryPath) {
-            // Settings under the given path are used only if that path already exists; the ADX key
-            // below is created when it is missing.
-            RegistryKey Key = Registry.CurrentUser.OpenSubKey(ARegistryPath, true);
-            if (Key != null) RegKey = Key.CreateSubKey("Settings");
+            // The given path and the ADX key below are created when they are missing.
+            using (RegistryKey Key = Registry.CurrentUser.CreateSubKey(ARegistryPath)) RegKey = Key.CreateSubKey("Settings");
             RegKeyADX = Registry.CurrentUser.OpenSubKey(Consts.ADXRegistryKey, true);
             if (RegKeyADX == null) RegKeyADX = Registry.CurrentUser.CreateSubKey(Consts.ADXRegistryKey);
         }

@@ -76,6 +76,8 @@ public class AddinTests : IDisposable
     string second = Run("sample.txt");
     Assert.DoesNotContain("Dialog About", second);
     Assert.DoesNotContain("Help:", second);
+    Directory.Delete(Path.Combine(home, ".mono/registry/CurrentUser/software/obrovik/select special cells for microsoft excel"), true);
+    Assert.Contains("Dialog About", Run("sample.txt", About));
   }
 
   [Fact]
