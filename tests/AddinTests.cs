@@ -55,7 +55,6 @@ public class AddinTests : IDisposable
 
   static int Count(string text, string part) => text.Split(new[] { part }, StringSplitOptions.None).Length - 1;
 
-  // Job 1
   [Fact]
   public void RegisterLoadsTheAddinAndUnregisterRemovesIt()
   {
@@ -66,7 +65,6 @@ public class AddinTests : IDisposable
     Assert.Contains("No add-in button there", output);
   }
 
-  // Job 2
   [Fact]
   public void FirstStartShowsTheAboutBoxThenTheHelpOnce()
   {
@@ -107,7 +105,6 @@ public class AddinTests : IDisposable
     Assert.Contains("Task pane shown", output);
   }
 
-  // Job 3
   [Fact]
   public void EachButtonOpensThePaneAndASecondPressHidesIt()
   {
@@ -117,7 +114,6 @@ public class AddinTests : IDisposable
     Assert.True(output.LastIndexOf("Task pane shown") < output.LastIndexOf("Task pane hidden"));
   }
 
-  // Jobs 3 and 9
   [Fact]
   public void TrialPromptWithFiveDaysLeftComesFirstAndOnlyContinueOpensThePane()
   {
@@ -130,7 +126,6 @@ public class AddinTests : IDisposable
     Assert.True(output.IndexOf("> Continue") < output.IndexOf("Task pane shown"));
   }
 
-  // Job 9
   [Fact]
   public void AboutBoxAndRegisterLinkOfThePane()
   {
@@ -139,7 +134,6 @@ public class AddinTests : IDisposable
     Assert.Contains("Activation refused", output);
   }
 
-  // Job 8, the buttons
   [Fact]
   public void ChartSheetMinimisedWindowAndLastWorkbookDisableTheButtons()
   {
@@ -148,7 +142,6 @@ public class AddinTests : IDisposable
     Assert.Contains("Task pane shown", output);
   }
 
-  // Job 10
   [Fact]
   public void HandlerErrorsAreLoggedAndTheLogIsSavedAtShutdown()
   {
@@ -159,7 +152,6 @@ public class AddinTests : IDisposable
     Assert.Contains("OnAddinModuleOnError: Object reference not set", File.ReadAllText(log));
   }
 
-  // Job 4
   [Fact]
   public void SelectByType()
   {
@@ -195,7 +187,6 @@ public class AddinTests : IDisposable
     Assert.Contains("lblCount: Selected: <b>4</b> cells", output);
   }
 
-  // Job 5
   [Fact]
   public void SelectByValue()
   {
@@ -231,7 +222,6 @@ public class AddinTests : IDisposable
     Assert.DoesNotContain("Selection:", output);
   }
 
-  // Job 6
   [Fact]
   public void SelectByFormatOfTheActiveCell()
   {
@@ -246,7 +236,6 @@ public class AddinTests : IDisposable
     Assert.Equal(2, Count(output, "Selection: Data!$A$4 (1 cell)"));
   }
 
-  // Job 7
   [Fact]
   public void ChoicesAreKeptBetweenSessions()
   {
@@ -261,7 +250,6 @@ public class AddinTests : IDisposable
     Assert.Equal(1, Count(output, "chkBold: Bold [x]"));
   }
 
-  // Job 8, the pane
   [Fact]
   public void PaneFollowsExcel()
   {
