@@ -471,7 +471,7 @@ namespace ObroVik.AddIns.xlSelectSpecialCells {
       get {
         // Excel 12 and later shows the ribbon button, older hosts show the command bar buttons, so
         // the pressed state is read from whichever control that host displays.
-        if (this.HostMajorVersion >= 12) {
+        if (this.HostMajorVersion >= (int)ExcelVersion.Excel2007) {
           return rbSelectSpecialCells.Pressed;
         }
         else { // 10 or 11
@@ -594,15 +594,14 @@ namespace ObroVik.AddIns.xlSelectSpecialCells {
       object obj = null;
       try
       {
-        // WindowState is read by late binding with Excel's culture; both casts go through int so
-        // the enum comparison does not depend on the interop enum type.
+        // WindowState is read by late binding with Excel's culture.
         Excel.XlWindowState state = (Excel.XlWindowState)window.GetType().InvokeMember("WindowState", System.Reflection.BindingFlags.GetProperty,
           null, window, null, adxExcelUtils.Application.excelCulture);
         obj = (window as Excel.Window).ActiveSheet;
 
         // The buttons are disabled while the window is minimized or its active sheet is not a
         // worksheet, such as a chart sheet.
-        this.EnableButtons((int)state != (int)Excel.XlWindowState.xlMinimized &&  adxWorksheetUtils.IsWorksheet(obj)); 
+        this.EnableButtons(state != Excel.XlWindowState.xlMinimized &&  adxWorksheetUtils.IsWorksheet(obj)); 
       }
       finally
       {

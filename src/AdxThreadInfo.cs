@@ -102,7 +102,6 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
     internal string GenerateSupportMail()
     {
       string pName = "PridaTix Select Special Cells for Microsoft Excel";
-      string mailString = string.Empty;
       Assembly assembly = Assembly.GetExecutingAssembly();
       string ver = assembly.GetName().Version.ToString();
       bool IsActivated = this.ActivatedVersion;
@@ -124,11 +123,10 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
         adxExcelUtils.Application.excelCulture.EnglishName,
         Environment.OSVersion.VersionString,
         new CultureInfo((int)WinAPI.GetUserDefaultLCID()).EnglishName);
-      mailString = string.Format(xPattern,
+      return string.Format(xPattern,
         xMail,
         xSubject,
         Uri.EscapeUriString(xBody));
-      return mailString;
     }
     
     internal DialogResult ShowAboutForm()
