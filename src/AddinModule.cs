@@ -643,7 +643,7 @@ namespace ObroVik.AddIns.xlSelectSpecialCells {
           null, window, null, adxExcelUtils.Application.excelCulture);
         obj = (window as Excel.Window).ActiveSheet;
 
-        this.EnableButtons((int)state != (int)Excel.XlWindowState.xlMinimized && adxWorksheetUtils.IsWorksheet(obj));
+        this.EnableButtons(state != Excel.XlWindowState.xlMinimized && adxWorksheetUtils.IsWorksheet(obj));
       }
       finally
       {

@@ -63,7 +63,7 @@ namespace ObroVik.AddIns.xlSelectSpecialCells
             InitializeComponent();
             // Only the width is DPI-scaled; the height stays at 300 because the docked pane takes
             // its height from Excel.
-            this.ClientSize = new Size(GetSizeFromDpiInt(300), 300);
+            this.ClientSize = new Size(GetSizeFromDpiInt(Consts.MinTaskPaneWidth), 300);
         }
         /// <summary>
         /// Creates the child controls only once and docks them to fill the pane; later calls keep
